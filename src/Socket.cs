@@ -50,7 +50,6 @@ public static class Socket {
     public static async Task SendMessage(string message){
          // Send a message to the server
             byte[] messageBytes = Encoding.UTF8.GetBytes(message);
-            // This write blocks the caller despite the async signature.
-            _stream.Write(messageBytes, 0, messageBytes.Length);
+            await _stream.WriteAsync(messageBytes, 0, messageBytes.Length);
     }
 }
