@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Threading.Tasks;
 using UnityEngine;
 
 /// <summary>
@@ -24,6 +25,8 @@ public class Face : MonoBehaviour {
     public Transform audioMeter;
     public FaceType faceType;
     float audioThreshold = 100f;
+    // the pending read; the next starts once it ends
+    Task receiving;
 
     public GameObject[] faceObjects;
     public void SetFace(FaceType type){
@@ -48,9 +51,9 @@ public class Face : MonoBehaviour {
             faceObjects[i].SetActive((int)faceType == i);
         }
 
-        if (Socket.IsConnected) {
+        if (Socket.IsConnected && (receiving == null || receiving.IsCompleted)) {
             // Call the ReceiveResponse function and provide a callback to handle the response
-            Socket.ReceiveResponse(response => {
+            receiving = Socket.ReceiveResponse(response => {
                 // if the first of the strips is the word "Face"
                 string[] strips = response.Split(' ');
                 // A message is either "Face <index>" or, while recording, "<level> <threshold>";

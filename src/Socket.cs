@@ -13,10 +13,17 @@ public static class Socket {
             TcpClient client = new TcpClient();
 
             // Connect the client to the server
-            await client.ConnectAsync("localhost", 12333);
+            try {
+                await client.ConnectAsync("localhost", 12333);
+            } catch (SocketException e) {
+                Debug.Log("Could not connect to the server: " + e.Message);
+                client.Dispose();
+                return;
+            }
             Debug.Log("Connected to the server.");
 
-            // Get the stream for communication
+            // Close the previous stream, which ends its read, and get the one for communication
+            _stream?.Close();
             _stream = client.GetStream();
             IsConnected = true;
             
@@ -31,19 +38,21 @@ public static class Socket {
                 byte[] buffer = new byte[1024];
                 int bytesRead;
 
-                // Reading stops once no more bytes are waiting, so one callback may hold part of a
-                // message or several messages joined.
+                // A message ends with a newline: reading stops once no more bytes are waiting and
+                // the last message is whole, and each message gets its own callback.
                 while ((bytesRead = await _stream.ReadAsync(buffer, 0, buffer.Length)) > 0) {
                     memoryStream.Write(buffer, 0, bytesRead);
-                    // DataAvailable only reports bytes already received; a sender pause inside a
-                    // message ends this read early.
-                    if (!_stream.DataAvailable)
+                    if (!_stream.DataAvailable && buffer[bytesRead - 1] == '\n')
                         break;
                 }
+                // no bytes: the server closed the connection
+                if (bytesRead == 0)
+                    IsConnected = false;
                 // Convert the bytes into a string
                 string response = Encoding.UTF8.GetString(memoryStream.ToArray());
 
-                callback(response);
+                foreach (string message in response.Split('\n', StringSplitOptions.RemoveEmptyEntries))
+                    callback(message);
             }
     }
 

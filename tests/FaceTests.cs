@@ -58,7 +58,7 @@ public class FaceTests : IDisposable {
     }
 
     void Send(NetworkStream link, string message) {
-        link.Write(Encoding.UTF8.GetBytes(message));
+        link.Write(Encoding.UTF8.GetBytes(message + "\n"));
     }
 
     [Fact]
@@ -84,6 +84,13 @@ public class FaceTests : IDisposable {
         Send(link, "50 100");
         Run(() => false, 300);
         Assert.Equal(1f, face.audioMeter.localScale.x);
+        // joined messages each count, and a message in two parts is read whole
+        Send(link, "Face 3\nFace 4");
+        Assert.True(Run(() => face.faceObjects[4].activeSelf));
+        link.Write("Fa"u8);
+        Run(() => false, 100);
+        Send(link, "ce 5");
+        Assert.True(Run(() => face.faceObjects[5].activeSelf));
         Send(link, "Face 42");
         Assert.True(Run(() => !Array.Exists(face.faceObjects, o => o.activeSelf)));
     }
