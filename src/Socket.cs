@@ -22,8 +22,9 @@ public static class Socket {
             }
             Debug.Log("Connected to the server.");
 
-            // Close the previous stream, which ends its read, and get the one for communication
+            // Close the previous stream, which ends its read
             _stream?.Close();
+            // Get the stream for communication
             _stream = client.GetStream();
             IsConnected = true;
             
