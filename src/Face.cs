@@ -62,11 +62,10 @@ public class Face : MonoBehaviour {
                     SetFace((FaceType)int.Parse(strips[1]));
                 }else if(faceType == FaceType.Recording){
                     // get two decimal numbers, example: 123.45
-                    string[] numbers = response.Split(' ');
                     // The threshold is floored at 1 so the divisions below never divide by zero or
                     // flip sign.
-                    audioThreshold = Mathf.Max(1f, float.Parse(numbers[1], CultureInfo.InvariantCulture));
-                    float audio = float.Parse(numbers[0], CultureInfo.InvariantCulture);
+                    audioThreshold = Mathf.Max(1f, float.Parse(strips[1], CultureInfo.InvariantCulture));
+                    float audio = float.Parse(strips[0], CultureInfo.InvariantCulture);
                     float maxAudioScale = Mathf.Clamp(audio / audioThreshold, 0.25f, 3f);
                     if (audio > audioThreshold) {
                         // Above the threshold growth is by square root, e.g. level 500 over
